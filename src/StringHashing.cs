@@ -157,8 +157,8 @@ namespace com.mividex.HashMe.Hashing {
             // if our hashAlgorithm isnt md5, we need to add salt hashing to our algorithm
             if (hashAlgorithm != StringUtil.HASH_ALGORITM.md5)
                 hashHolder = new byte[plainTextBytes.Length + saltBytes.Length];
-            // else use the plain text amount
-            else hashHolder = new byte[plainTextBytes.Length];
+            // else hash the plain text alone
+            else hashHolder = plainTextBytes;
 
             // if the algorithm isnt md5, we are creating a salted hash in a different matter.
             if (hashAlgorithm != StringUtil.HASH_ALGORITM.md5) {

@@ -29,6 +29,13 @@ namespace com.mividex.HashMe.Tests {
                 StringHashing.ComputeHash(Text, ALGO.sha512, Salt, FMT.hex, ENC.unicode, POS.tail, false));
         }
 
+        [Fact]
+        public void ComputeHash_Md5_HashesTextUnsalted() {
+            string abc = StringHashing.ComputeHash("abc", ALGO.md5, null, FMT.hex, ENC.utf8, POS.tail, true);
+            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", abc);
+            Assert.False(StringHashing.VerifyHash("xyz", ALGO.md5, abc, FMT.hex, ENC.utf8, POS.tail));
+        }
+
         // Job 2
         [Fact]
         public void VerifyHash_AcceptsHashedTextOnly() {
