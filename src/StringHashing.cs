@@ -197,12 +197,13 @@ namespace com.mividex.HashMe.Hashing {
             // byteHash is used to hold a salted hash in the event we choose to save the salt with the hash
             byte[] byteHash = new byte[byteCount];
 
+            int hashStart = (saltPosition == StringUtil.SALT_POSITION.head) ? byteCount - hashBytes.Length : 0;
             for (int i = 0; i < hashBytes.Length; i++)
-                byteHash[i] =  hashBytes[i];
-            // if condition met, then we create the salt bytes starting at the end of the hash byte positions
+                byteHash[hashStart + i] =  hashBytes[i];
+            // if condition met, then we create the salt bytes after the hash byte positions (tail), or before them (head)
             if (addSaltToHash && hashAlgorithm != StringUtil.HASH_ALGORITM.md5) {
                 for (int i = 0; i < saltBytes.Length; i++)
-                    byteHash[hashBytes.Length + i] = saltBytes[i];
+                    byteHash[(saltPosition == StringUtil.SALT_POSITION.head ? 0 : hashBytes.Length) + i] = saltBytes[i];
             }
 
             string strHash = getFormatedStringFromHash(format, byteHash, encodingType);

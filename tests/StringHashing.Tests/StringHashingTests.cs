@@ -30,6 +30,15 @@ namespace com.mividex.HashMe.Tests {
         }
 
         [Fact]
+        public void HeadSalt_StoresSaltBeforeHashAndVerifies() {
+            string expected = Convert.ToHexString(Salt) + Convert.ToHexString(SHA256.HashData(Concat(Salt, Utf8(Text))));
+            string stored = StringHashing.ComputeHash(Text, ALGO.sha256, Salt, FMT.hex, ENC.utf8, POS.head, true);
+            Assert.Equal(expected, stored);
+            Assert.True(StringHashing.VerifyHash(Text, ALGO.sha256, stored, FMT.hex, ENC.utf8, POS.head));
+            Assert.False(StringHashing.VerifyHash("s3cret?", ALGO.sha256, stored, FMT.hex, ENC.utf8, POS.head));
+        }
+
+        [Fact]
         public void ComputeHash_Md5_HashesTextUnsalted() {
             string abc = StringHashing.ComputeHash("abc", ALGO.md5, null, FMT.hex, ENC.utf8, POS.tail, true);
             Assert.Equal("900150983CD24FB0D6963F7D28E17F72", abc);
