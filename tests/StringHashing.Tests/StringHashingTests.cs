@@ -17,11 +17,13 @@ namespace com.mividex.HashMe.Tests {
 
         static byte[] Utf8(string text) => Encoding.UTF8.GetBytes(text);
         static byte[] Concat(params byte[][] parts) => parts.SelectMany(p => p).ToArray();
+        // hash of (text + salt) followed by the salt: the stored value at tail position, worked out apart from the library
+        static byte[] TailStored(Func<byte[], byte[]> hashData) => Concat(hashData(Concat(Utf8(Text), Salt)), Salt);
 
         // Job 1: hash of (text + salt), then the salt when it is kept.
         [Fact]
         public void ComputeHash_HashesTextThenSalt() {
-            byte[] stored = Concat(SHA256.HashData(Concat(Utf8(Text), Salt)), Salt);
+            byte[] stored = TailStored(SHA256.HashData);
             Assert.Equal(Convert.ToBase64String(stored), StringHashing.ComputeHash(Text, ALGO.sha256, Salt));
 
             byte[] unicodeUnkept = SHA512.HashData(Concat(Encoding.Unicode.GetBytes(Text), Salt));
@@ -48,21 +50,21 @@ namespace com.mividex.HashMe.Tests {
         // Job 2
         [Fact]
         public void VerifyHash_AcceptsHashedTextOnly() {
-            string stored = Convert.ToBase64String(Concat(SHA256.HashData(Concat(Utf8(Text), Salt)), Salt));
+            string stored = Convert.ToBase64String(TailStored(SHA256.HashData));
             Assert.True(StringHashing.VerifyHash(Text, ALGO.sha256, stored));
             Assert.False(StringHashing.VerifyHash("s3cret?", ALGO.sha256, stored));
 
-            string storedHex = Convert.ToHexString(Concat(SHA384.HashData(Concat(Utf8(Text), Salt)), Salt));
+            string storedHex = Convert.ToHexString(TailStored(SHA384.HashData));
             Assert.True(StringHashing.VerifyHash(Text, ALGO.sha384, storedHex, FMT.hex, ENC.utf8, POS.tail));
         }
 
         // Job 3
         [Fact]
         public void HashPasswordFromSaltedPassword_ReusesStoredSalt() {
-            string stored = Convert.ToBase64String(Concat(SHA1.HashData(Concat(Utf8(Text), Salt)), Salt));
+            string stored = Convert.ToBase64String(TailStored(SHA1.HashData));
             Assert.Equal(stored, StringHashing.hashPasswordFromSaltedPassword(Text, ALGO.sha1, stored));
 
-            string storedHex = Convert.ToHexString(Concat(SHA512.HashData(Concat(Utf8(Text), Salt)), Salt));
+            string storedHex = Convert.ToHexString(TailStored(SHA512.HashData));
             Assert.Equal(storedHex, StringHashing.hashPasswordFromSaltedPassword(Text, ALGO.sha512, storedHex, FMT.hex, ENC.utf8, POS.tail));
         }
 
