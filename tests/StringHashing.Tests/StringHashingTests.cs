@@ -38,6 +38,7 @@ namespace com.mividex.HashMe.Tests {
             Assert.Equal(expected, stored);
             Assert.True(StringHashing.VerifyHash(Text, ALGO.sha256, stored, FMT.hex, ENC.utf8, POS.head));
             Assert.False(StringHashing.VerifyHash("s3cret?", ALGO.sha256, stored, FMT.hex, ENC.utf8, POS.head));
+            Assert.Equal(stored, StringHashing.hashPasswordFromSaltedPassword(Text, ALGO.sha256, stored, FMT.hex, ENC.utf8, POS.head));
         }
 
         [Fact]
