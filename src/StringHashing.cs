@@ -178,7 +178,7 @@ namespace com.mividex.HashMe.Hashing {
             }
 
             // gets our enumerated hashing algorith
-            HashAlgorithm ha = StringUtil.getHashAlgoritm(hashAlgorithm);
+            using HashAlgorithm ha = StringUtil.getHashAlgoritm(hashAlgorithm);
 
             // Computes hash and stores it in the hashBytes array
             byte[] hashBytes = ha.ComputeHash(hashHolder);
@@ -231,7 +231,7 @@ namespace com.mividex.HashMe.Hashing {
             int hash = ((int)hashAlgorithm);
             int hashSize = (hash / 8);
 
-            if (hashByte.Length < hashSize) return false;
+            if ((hashByte == null) || (hashByte.Length < hashSize)) return false;
 
             byte[] saltBytes = new byte[hashByte.Length - hashSize];
 
@@ -272,7 +272,7 @@ namespace com.mividex.HashMe.Hashing {
             int hash = ((int)hashAlgorithm);
             int hashSize = (hash / 8);
 
-            if (hashByte.Length < hashSize) return String.Empty;
+            if ((hashByte == null) || (hashByte.Length < hashSize)) return String.Empty;
 
             byte[] saltBytes = new byte[hashByte.Length - hashSize];
 
@@ -303,7 +303,7 @@ namespace com.mividex.HashMe.Hashing {
             System.Random r = new System.Random();
             int size = r.Next(minSize, maxSize);
             result = new byte[size];
-            RNGCryptoServiceProvider rngProvider = new RNGCryptoServiceProvider();
+            using RNGCryptoServiceProvider rngProvider = new RNGCryptoServiceProvider();
             rngProvider.GetNonZeroBytes(result);
 
             return result;
