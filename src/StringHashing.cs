@@ -111,7 +111,7 @@ namespace com.mividex.HashMe.Hashing {
             }
 
             try {
-                int l = Convert.ToInt32(hexEncoded.Length / 2);
+                int l = hexEncoded.Length / 2;
                 byte[] b = new byte[l];
 
                 for (int i = 0; i <= l - 1; ++i)
