@@ -206,9 +206,7 @@ namespace com.mividex.HashMe.Hashing {
                     byteHash[(saltPosition == StringUtil.SALT_POSITION.head ? 0 : hashBytes.Length) + i] = saltBytes[i];
             }
 
-            string strHash = getFormatedStringFromHash(format, byteHash, encodingType);
-
-            return strHash;
+            return getFormatedStringFromHash(format, byteHash, encodingType);
 
         }
 
@@ -228,8 +226,7 @@ namespace com.mividex.HashMe.Hashing {
         public static bool VerifyHash(string plainText, StringUtil.HASH_ALGORITM hashAlgorithm, string hashValue, StringUtil.ENCRYPTION_FORMAT format, StringUtil.ENCODING_TYPES encodingType, StringUtil.SALT_POSITION saltPosition) {
 
             byte[] hashByte = getByteArrayFromEncodedString(format, hashValue, encodingType);
-            int hash = ((int)hashAlgorithm);
-            int hashSize = (hash / 8);
+            int hashSize = (int)hashAlgorithm / 8;
 
             if ((hashByte == null) || (hashByte.Length < hashSize)) return false;
 
@@ -269,8 +266,7 @@ namespace com.mividex.HashMe.Hashing {
 
             byte[] hashByte = getByteArrayFromEncodedString(format, hashValue, encodingType);
 
-            int hash = ((int)hashAlgorithm);
-            int hashSize = (hash / 8);
+            int hashSize = (int)hashAlgorithm / 8;
 
             if ((hashByte == null) || (hashByte.Length < hashSize)) return String.Empty;
 
@@ -285,9 +281,7 @@ namespace com.mividex.HashMe.Hashing {
                     saltBytes[i] = hashByte[i];
             }
 
-            string expectedHashString = ComputeHash(plainText, hashAlgorithm, saltBytes, format, encodingType, saltPosition, true);
-
-            return (expectedHashString);
+            return ComputeHash(plainText, hashAlgorithm, saltBytes, format, encodingType, saltPosition, true);
 
         }
 
@@ -296,13 +290,12 @@ namespace com.mividex.HashMe.Hashing {
         /// not have a writable external salt storage location.
         /// </summary>
         public static byte[] generateRandomSalt() {
-            byte[] result;
             int minSize = 4;
             int maxSize = 8;
 
             System.Random r = new System.Random();
             int size = r.Next(minSize, maxSize);
-            result = new byte[size];
+            byte[] result = new byte[size];
             using RNGCryptoServiceProvider rngProvider = new RNGCryptoServiceProvider();
             rngProvider.GetNonZeroBytes(result);
 
